@@ -1,0 +1,28 @@
+/* Stand-in for a serial device: preloaded so that Mono's SerialPort can open a pseudo-terminal.
+   Where the real ioctl refuses a modem-line request with ENOTTY, it answers as a serial line
+   with no modem lines raised. */
+#define _GNU_SOURCE
+#include <dlfcn.h>
+#include <errno.h>
+#include <stdarg.h>
+#include <sys/ioctl.h>
+
+int ioctl(int fd, unsigned long req, ...)
+{
+    static int (*real)(int, unsigned long, ...);
+    va_list ap;
+    va_start(ap, req);
+    void *arg = va_arg(ap, void *);
+    va_end(ap);
+    if (!real)
+        real = dlsym(RTLD_NEXT, "ioctl");
+    int r = real(fd, req, arg);
+    if (r == -1 && errno == ENOTTY
+        && (req == TIOCMGET || req == TIOCMSET || req == TIOCMBIS || req == TIOCMBIC))
+    {
+        if (req == TIOCMGET)
+            *(int *)arg = 0;
+        return 0;
+    }
+    return r;
+}
