@@ -7,13 +7,10 @@ using Xunit;
 
 namespace melroTix
 {
-    /// <summary>
-    /// Runs on the loopback ports of stubs/serial, one test at a time.
-    /// </summary>
     public class PortTests
     {
         /// <summary>
-        /// Runs act while a timer closes the error boxes it shows; says whether one was shown.
+        /// Runs act, closing the boxes it shows; says whether one was shown.
         /// </summary>
         static bool closesBox(Action act)
         {
