@@ -145,7 +145,7 @@ namespace melroTix
             {
                 SerialPort.Close();
                 SerialPort.PortName = cboxPort.SelectedItem.ToString();
-                SerialPort.Open();
+                if (!Open()) btnConnect.Text = "Connect";
             }
             else
                 SerialPort.PortName = cboxPort.SelectedItem.ToString();
@@ -167,7 +167,7 @@ namespace melroTix
             int i = 0;
 
             // read in all the bytes in the serial RX buffer
-            SerialPort.Read(buffer, 0, Num);
+            Num = SerialPort.Read(buffer, 0, Num);
 
             // feed individual bytes to the receive queue
             while (i < Num)

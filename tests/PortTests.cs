@@ -51,11 +51,13 @@ namespace melroTix
             port.cboxPort.SelectedItem = "/dev/ttyUSB0";
             port.cboxPort.SelectedItem = "/dev/ttyUSB1";
             Assert.Equal("/dev/ttyUSB1", port.SerialPort.PortName);
-            port.Open();
+            port.btnConnect.PerformClick();
             port.cboxPort.SelectedItem = "/dev/ttyUSB0";
             Assert.Equal("/dev/ttyUSB0", port.SerialPort.PortName);
             Assert.True(port.IsOpen);
-            port.Close();
+            port.cboxPort.Items.Add("/dev/ttyUSB9");
+            Assert.True(closesBox(() => port.cboxPort.SelectedItem = "/dev/ttyUSB9"));
+            Assert.Equal("Connect", port.btnConnect.Text);
         }
 
         [Fact]
