@@ -158,8 +158,6 @@ namespace melroTix
         /// </summary>
         private void SerialPort_DataReceived(object sender, SerialDataReceivedEventArgs e)
         {
-            byte InByte;
-
             int Num = SerialPort.BytesToRead;
 
 
@@ -172,8 +170,7 @@ namespace melroTix
             // feed individual bytes to the receive queue
             while (i < Num)
             {
-                InByte = buffer[i++];
-                this.rxQ.push(InByte);
+                this.rxQ.push(buffer[i++]);
             }
         }
 
