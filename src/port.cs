@@ -145,7 +145,8 @@ namespace melroTix
             {
                 SerialPort.Close();
                 SerialPort.PortName = cboxPort.SelectedItem.ToString();
-                if (!Open()) btnConnect.Text = "Connect";
+                if (!Open())
+                    btnConnect.Text = "Connect";
             }
             else
                 SerialPort.PortName = cboxPort.SelectedItem.ToString();
